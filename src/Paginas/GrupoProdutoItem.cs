@@ -1,4 +1,3 @@
-using Sylatix.Cheff.Auxiliar;
 using Sylatix.Cheff.Modelos;
 using Xamarin.Forms;
 using System.Collections.ObjectModel;

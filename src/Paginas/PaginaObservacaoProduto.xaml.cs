@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Sylatix.Cheff.Dependencias;
 using Sylatix.Cheff.Modelos;
-using Sylatix.Cheff.Persistencia;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
