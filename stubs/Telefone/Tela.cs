@@ -65,9 +65,9 @@ namespace Telefone
                             escolhida.Lista.NotifyRowTapped(escolhida.Indice, escolhida.Celula);
                         break;
                     case "acao":
-                        string[] acao = resto.Split(' ', 2);
-                        Linha alvo = Achar<Linha>(acao[0]);
-                        MenuItem menu = alvo.Celula.ContextActions.FirstOrDefault(m => Igual(m.Text, acao.Length > 1 ? acao[1] : ""))
+                        int corte = Math.Max(resto.LastIndexOf(' '), 0);
+                        Linha alvo = Achar<Linha>(resto.Substring(0, corte));
+                        MenuItem menu = alvo.Celula.ContextActions.FirstOrDefault(m => Igual(m.Text, resto.Substring(corte)))
                             ?? throw new ComandoInvalido("a linha não tem essa ação");
                         ((IMenuItemController)menu).Activate();
                         break;
@@ -245,7 +245,7 @@ namespace Telefone
                     {
                         Cell celula = lista.TemplatedItems[i];
                         string acoes = celula.ContextActions.Count > 0 ? "   (acao: " + string.Join(", ", celula.ContextActions.Select(m => m.Text)) + ")" : "";
-                        Adicionar(texto, new Linha { Lista = lista, Indice = i, Celula = celula }, "linha", TextoDaCelula(celula) + acoes, celula.IsEnabled);
+                        Adicionar(texto, new Linha { Lista = lista, Indice = i, Celula = celula }, "linha", TextoDaCelula(celula), celula.IsEnabled, acoes);
                     }
                     return;
             }
@@ -275,11 +275,11 @@ namespace Telefone
             return elemento.LogicalChildren.SelectMany(Rotulos);
         }
 
-        void Adicionar(StringBuilder texto, object elemento, string tipo, string descricao, bool habilitado)
+        void Adicionar(StringBuilder texto, object elemento, string tipo, string descricao, bool habilitado, string acoes = "")
         {
             string nome = elemento is Element e && nomes.TryGetValue(e, out string n) ? n : null;
             alvos.Add(new Alvo { Elemento = elemento, Nome = nome, Texto = descricao });
-            texto.AppendLine($"[{alvos.Count}] {tipo}{(nome == null ? "" : " " + nome)}: {descricao}{(habilitado ? "" : " (desabilitado)")}");
+            texto.AppendLine($"[{alvos.Count}] {tipo}{(nome == null ? "" : " " + nome)}: {descricao}{(habilitado ? "" : " (desabilitado)")}{acoes}");
         }
 
         /// <summary>
@@ -288,9 +288,8 @@ namespace Telefone
         T Achar<T>(string alvo, Func<T, bool> tipo = null) where T : class
         {
             IEnumerable<Alvo> candidatos = alvos.Where(a => a.Elemento is T t && (tipo == null || tipo(t)));
-            Alvo achado = int.TryParse(alvo, out int numero)
-                ? candidatos.FirstOrDefault(a => alvos.IndexOf(a) == numero - 1)
-                : candidatos.FirstOrDefault(a => a.Nome == alvo) ?? candidatos.FirstOrDefault(a => Igual(a.Texto, alvo));
+            Alvo achado = candidatos.FirstOrDefault(a => int.TryParse(alvo, out int numero) && alvos.IndexOf(a) == numero - 1)
+                ?? candidatos.FirstOrDefault(a => a.Nome == alvo) ?? candidatos.FirstOrDefault(a => Igual(a.Texto, alvo));
             return (achado ?? throw new ComandoInvalido("não há \"" + alvo + "\" para isso na tela")).Elemento as T;
         }
 
