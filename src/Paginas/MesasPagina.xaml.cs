@@ -114,10 +114,10 @@ namespace Sylatix.Cheff.Paginas
             {
                 if (comanda.IsLivre == true)
                 {
-                    // Only a free table is kept in the static field; both branches open the same
-                    // reservation page.
+                    // Only a free table is kept in the static field; it is opened first, and the
+                    // other statuses go straight to the reservation page.
                     mesa = comanda;
-                    await Navigation.PushAsync(new PaginaReservaMesa(comanda));
+                    await Navigation.PushAsync(new PaginaNumeroPessoas(comanda));
                 }
                 else
                 {

@@ -197,7 +197,7 @@ namespace Sylatix.Cheff.Paginas
 
 		private void AddObs(object o)
 		{
-			lbObservacao.Text = "OBS: " + o.ToString().ToUpper();
+			lbObservacao.Text = "OBS: " + o?.ToString().ToUpper();
 			Carregar();
 		}
 

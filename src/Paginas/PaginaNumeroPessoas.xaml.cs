@@ -40,10 +40,10 @@ namespace Sylatix.Cheff.Paginas
             // exactly one cover charge.
             mesa.quantidadeCouver = 1;
             mesa.AbrirMesa();
-            // This page is removed before the push, so Back from the reservation page skips it and
-            // returns to the page below.
-            Navigation.RemovePage(this);
+            // This page is removed after the push, while its Navigation still reaches the stack, so
+            // Back from the reservation page skips it and returns to the page below.
             await Navigation.PushAsync(new PaginaReservaMesa(mesa));
+            Navigation.RemovePage(this);
         }
     }
 }

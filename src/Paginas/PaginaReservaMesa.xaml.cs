@@ -374,7 +374,7 @@ namespace Sylatix.Cheff.Paginas
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    this.AdicionarObservacao(o as List<ProdutoObservacaoModel>);
+                    this.CarregarExtrato();
                 });
             })));
             string obs = MesaItemModel.CarregarObservacao(comanda).ToUpper();
