@@ -23,15 +23,16 @@ namespace Sylatix.Cheff.Modelos
 
         #region CRUD
         /// <summary>
-        /// Writes only status; every other field set on this instance stays in memory and never
-        /// reaches the database here.
+        /// Writes status and the cover count; every other field set on this instance stays in
+        /// memory and never reaches the database here.
         /// </summary>
         void Atualizar()
         {
             try
             {
                 string Q_atualizar = @"UPDATE comanda SET 
-                                status = @status
+                                status = @status,
+                                quantidade_couver = @quantidade_couver
                             WHERE id_comanda = @id";
                 // Parameters are added after the command text is set, so ExecutarComando must run
                 // before AdicionarParametro or the values attach to nothing.
@@ -39,6 +40,7 @@ namespace Sylatix.Cheff.Modelos
                 Postgres.ExecutarComando(Q_atualizar);
                 Postgres.AdicionarParametro("@id", id);
                 Postgres.AdicionarParametro("@status", status);
+                Postgres.AdicionarParametro("@quantidade_couver", quantidadeCouver);
                 Postgres.ExecutarNoBanco();
             }
             catch (Exception erro) { Excecoes.Mostrar(erro); }
