@@ -19,6 +19,7 @@ namespace Telefone
     {
         static readonly BlockingCollection<Action> fila = new BlockingCollection<Action>();
         static Thread principal;
+        static int ocupadasAntes;
 
         /// <summary>
         /// Makes the calling thread the phone's main thread and installs the platform services.
@@ -26,6 +27,7 @@ namespace Telefone
         public static void Instalar()
         {
             principal = Thread.CurrentThread;
+            ocupadasAntes = Ocupadas();
             SynchronizationContext.SetSynchronizationContext(new Contexto());
             Device.PlatformServices = new Plataforma();
             Device.Info = new Aparelho();
@@ -36,8 +38,9 @@ namespace Telefone
         public static void Postar(Action acao) => fila.Add(acao);
 
         /// <summary>
-        /// Runs the main thread's queued work until none is left and no pool thread is still busy
-        /// with work that may post more, or for at most half a minute.
+        /// Runs the main thread's queued work until none is left, no pool work is waiting and no more
+        /// pool threads are busy than before the app started (their work may post more), or for at
+        /// most half a minute.
         /// </summary>
         public static void Assentar()
         {
@@ -46,7 +49,7 @@ namespace Telefone
             {
                 if (fila.TryTake(out Action acao, 50))
                     acao();
-                else if (Ocupadas() == 0 || DateTime.Now > limite)
+                else if (Ocupadas() <= ocupadasAntes && ThreadPool.PendingWorkItemCount == 0 || DateTime.Now > limite)
                     return;
             }
         }
