@@ -1,0 +1,96 @@
+using System.Linq;
+using Sylatix.Cheff.Modelos;
+using Sylatix.Cheff.Paginas;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Testes
+{
+    /// <summary>
+    /// Jobs 11 to 13: a tab's statement, its note and closing it; the fee and cover rules.
+    /// </summary>
+    public class ExtratoTeste : Base
+    {
+        [Fact]
+        public void ExtratoMostraTotaisERemoverOUltimoItemLiberaAMesa()
+        {
+            ItemNaMesa(2, 1, 2);
+            ItemNaMesa(2, 4);
+            var pagina = AbrirOcupada(2);
+            var extrato = pagina.FindByName<ListView>("lvwExtrato");
+            Assert.Equal(new[] { "COCA-COLA LATA", "FILE A PARMEGIANA" }, extrato.ItemsSource.Cast<MesaItemModel>().Select(i => i.descricao));
+            Assert.Equal(string.Format("VENDA R$ {0:n}", 57m), Texto(pagina, "lbTotalProduto"));
+            Assert.Equal(string.Format("TAXA DE SERVIÇO R$ {0:n}", 5.7m), Texto(pagina, "lbTotalServico"));
+            Assert.Equal(string.Format("TOTAL R$ {0:n}", 62.7m), Texto(pagina, "lbTotal"));
+
+            Acao(extrato, 0);
+            Assert.Equal(new[] { "FILE A PARMEGIANA" }, extrato.ItemsSource.Cast<MesaItemModel>().Select(i => i.descricao));
+            Assert.Equal(1L, Consultar("SELECT count(*) FROM auditoria WHERE acao = 'EXCLUIU O ITEM ID:1 DA COMANDA: 2'"));
+            Acao(extrato, 0);
+            Assert.Equal("LIVRE", Consultar("SELECT status FROM comanda WHERE id_comanda = 2"));
+            Topo<MesasPagina>();
+        }
+
+        [Fact]
+        public void TaxaDeServicoDeixaDeForaItensSemGrupoOuDeGrupoQueNaoSoma()
+        {
+            ItemNaMesa(2, 1);
+            ItemNaMesa(2, 6);
+            ItemNaMesa(2, 99);
+            var pagina = AbrirOcupada(2);
+            Assert.Equal(string.Format("VENDA R$ {0:n}", 28m), Texto(pagina, "lbTotalProduto"));
+            Assert.Equal(string.Format("TAXA DE SERVIÇO R$ {0:n}", 0.6m), Texto(pagina, "lbTotalServico"));
+        }
+
+        [Fact]
+        public void ConfiguracaoTransformaPorcentagensECobraCouverSoQuandoUsa()
+        {
+            ConfiguracaoCheff.Carregar();
+            Assert.Equal((0.1m, 0.5, 5m), (ConfiguracaoCheff.TaxaServico, ConfiguracaoCheff.PorcentagemItem, ConfiguracaoCheff.ValorCouver));
+            Assert.Equal(20m, ConfiguracaoCheff.GetCouver(4));
+            Executar("UPDATE configuracao_cheff SET utiliza_couver = false");
+            ConfiguracaoCheff.Carregar();
+            Assert.Equal(0m, ConfiguracaoCheff.GetCouver(4));
+        }
+
+        [Fact]
+        public void ObservacaoDaComandaEGravadaEmMaiusculas()
+        {
+            ItemNaMesa(2, 1);
+            Tocar(AbrirOcupada(2), "btnObsComanda");
+            var observacao = Topo<PaginaObservacaoProduto>();
+            Digitar(observacao, "tbObservacao", "sem cebola");
+            Tocar(observacao, "btnAdicionar");
+            Assert.Equal("SEM CEBOLA", Consultar("SELECT obs FROM comanda WHERE id_comanda = 2"));
+        }
+
+        [Fact]
+        public void ObservacaoVaziaNoExtratoMantemOAppRodando()
+        {
+            ItemNaMesa(2, 1);
+            Executar("UPDATE comanda SET obs = 'SEM SAL' WHERE id_comanda = 2");
+            var pagina = AbrirOcupada(2);
+            Tocar(pagina, "btnObsComanda");
+            var observacao = Topo<PaginaObservacaoProduto>();
+            Digitar(observacao, "tbObservacao", "");
+            Tocar(observacao, "btnAdicionar");
+            Assert.Same(pagina, Topo());
+            Assert.Equal("OBS: ", Texto(pagina, "lbObservacao"));
+        }
+
+        [Fact]
+        public void FecharPoeEmFechamentoQueReabertoMostraSoOExtratoSemRemover()
+        {
+            ItemNaMesa(2, 1);
+            Tocar(AbrirOcupada(2), "btnFechar");
+            Assert.Equal("FECHAMENTO", Consultar("SELECT status FROM comanda WHERE id_comanda = 2"));
+            Escolher<MesaModel>(Topo<MesasPagina>().FindByName<ListView>("lvwImagem"), m => m.id == 2);
+            var pagina = Topo<PaginaReservaMesa>();
+            Assert.Equal(new[] { "EXTRATO" }, pagina.Children.Select(c => c.Title));
+
+            Acao(pagina.FindByName<ListView>("lvwExtrato"), 0);
+            Assert.Equal(new[] { "Não é possível remover itens após o fechamento da comanda!" }, alertas);
+            Assert.Equal(1L, Consultar("SELECT count(*) FROM comanda_item WHERE id_comanda = 2"));
+        }
+    }
+}

@@ -1,0 +1,165 @@
+using System.Collections.Generic;
+using System.Linq;
+using Sylatix.Cheff.Modelos;
+using Sylatix.Cheff.Paginas;
+using Sylatix.Cheff.Paginas.ReservaMesa.Pesquisa;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Testes
+{
+    /// <summary>
+    /// Jobs 7 to 10: launching items, their notes, the search and sending the order.
+    /// </summary>
+    public class LancamentoTeste : Base
+    {
+        static List<string> Produtos(PaginaReservaMesa pagina) =>
+            Descendentes(pagina.FindByName<ScrollView>("scrollProdutos")).OfType<Button>().Select(b => b.Text).ToList();
+
+        static List<string> Carrinho() =>
+            MesaModel.listaCarrinho.Select(p => p.descricao + " " + p.qtdComprada).ToList();
+
+        [Fact]
+        public void LancarContaOsProdutosApagaEmModoDelEMeiaPorcao()
+        {
+            var pagina = AbrirMesa(2);
+            Assert.Equal(new[] { "COCA-COLA LATA", "GUARANA LATA", "SUCO DE LARANJA" }, Produtos(pagina));
+            Button coca = Botao(pagina, "COCA-COLA LATA");
+            Tocar(coca);
+            Tocar(coca);
+            Assert.Equal("2", ((ProdutoItem)coca.CommandParameter).label.Text);
+            Assert.Equal(2, MesaModel.listaCarrinho.Count);
+
+            Tocar(pagina, "btnRemover");
+            Tocar(coca);
+            Tocar(pagina, "btnRemover");
+            Assert.Empty(MesaModel.listaCarrinho);
+
+            Tocar(pagina, "btnDivisor");
+            Tocar(Botao(pagina, "GUARANA LATA"));
+            Assert.Equal(new[] { "GUARANA LATA 0,5" }, Carrinho());
+            Assert.Equal(" UN ", ((ToolbarItem)pagina.FindByName("btnDivisor")).Text);
+
+            Tocar(Botao(pagina, "SUCOS"));
+            Assert.Equal(new[] { "SUCO DE LARANJA" }, Produtos(pagina));
+            Tocar(Botao(pagina, "PRATOS"));
+            Assert.Equal(new[] { "FILE A PARMEGIANA", "FRANGO GRELHADO" }, Produtos(pagina));
+        }
+
+        [Fact]
+        public void ObservacoesDoGrupoVaoParaOProdutoTocado()
+        {
+            var pagina = AbrirMesa(2);
+            Tocar(pagina, "btnObservacao");
+            Assert.Equal(new[] { "Por favor, selecione um produto." }, alertas);
+
+            Tocar(Botao(pagina, "COCA-COLA LATA"));
+            Tocar(pagina, "btnObservacao");
+            var observacoes = Topo<PaginaObservacaoProduto>();
+            Assert.Equal(new[] { "SEM GELO", "COM LIMAO" }, Descendentes(observacoes).OfType<Button>().Select(b => b.Text));
+            Tocar(Botao(observacoes, "SEM GELO"));
+            Tocar(observacoes, "btnAdicionar");
+
+            Assert.Equal(new[] { "SEM GELO" }, MesaModel.listaCarrinho.Single().listaObservacoes.Select(o => o.descricao));
+            Assert.Same(pagina, Topo());
+        }
+
+        [Fact]
+        public void PesquisaPorDescricaoAdicionaOProdutoEscolhido()
+        {
+            Tocar(AbrirMesa(2), "btnPesquisar");
+            var pesquisa = Topo<PaginaPesquisa>();
+            var resultados = pesquisa.FindByName<ListView>("searchResults");
+            Digitar(pesquisa, "tbPesquisarDescricao", "g");
+            Assert.Empty(resultados.ItemsSource.Cast<object>());
+            Digitar(pesquisa, "tbPesquisarDescricao", "gu");
+            Assert.Equal(new[] { "GUARANA LATA" }, resultados.ItemsSource.Cast<string>());
+
+            Escolher<string>(resultados, d => d == "GUARANA LATA");
+            Assert.Equal("PRODUTO: GUARANA LATA", Texto(pesquisa, "lbProduto"));
+            Tocar(Botao(pesquisa, "Adicionar"));
+            Assert.Equal(new[] { "GUARANA LATA 1" }, Carrinho());
+            Assert.Equal("Adicionado ao carrinho!", Texto(pesquisa, "lbProduto"));
+        }
+
+        [Fact]
+        public void EnviarMostraOResumoEGravaOsItensComAuditoria()
+        {
+            var pagina = AbrirMesa(2);
+            Tocar(Botao(pagina, "COCA-COLA LATA"));
+            Tocar(Botao(pagina, "COCA-COLA LATA"));
+            Tocar(pagina, "btnEnviar");
+            var resumo = Topo<PaginaEnviarItens>();
+            Assert.Equal(new[] { "COCA-COLA LATA 2" }, resumo.FindByName<ListView>("lvwExtrato").ItemsSource.Cast<ProdutoModel>().Select(p => p.descricao + " " + p.qtdComprada));
+            Assert.Equal(string.Format("VENDA R$ {0:n}", 12m), Texto(resumo, "lbTotalProduto"));
+            Assert.Equal(string.Format("TAXA DE SERVIÇO R$ {0:n}", 1.2m), Texto(resumo, "lbTotalServico"));
+            Assert.Equal(string.Format("COUVER ARTÍSTICO R$ {0:n}", 5m), Texto(resumo, "lbValorCouver"));
+            Assert.Equal(string.Format("TOTAL R$ {0:n}", 18.2m), Texto(resumo, "lbTotal"));
+            Tocar(resumo, "enviar");
+
+            Assert.Equal(2m, Consultar("SELECT sum(quantidade) FROM comanda_item WHERE id_comanda = 2 AND id_produto = 1"));
+            Assert.Equal(1L, Consultar("SELECT count(*) FROM auditoria WHERE acao LIKE '%ADICIONADO ITEM NA COMANDA: 2 ID_PRODUTO:1%'"));
+            Assert.Equal("OCUPADA", Consultar("SELECT status FROM comanda WHERE id_comanda = 2"));
+            Topo<MesasPagina>();
+        }
+
+        [Fact]
+        public void EnviarSemProdutosAvisa()
+        {
+            Tocar(AbrirMesa(2), "btnEnviar");
+            Assert.Equal(new[] { "Por favor, selecione um produto!" }, alertas);
+            Topo<PaginaReservaMesa>();
+        }
+
+        [Fact]
+        public void ResumoJuntaLinhasIguaisTrocaFracaoPelaPorcentagemERemoveLinha()
+        {
+            Executar("UPDATE configuracao_cheff SET porcentagem_divisao_item = 25");
+            IniciarApp();
+            var semGelo = new List<ProdutoObservacaoModel> { new ProdutoObservacaoModel { id = 1, descricao = "SEM GELO" } };
+            ProdutoModel Produto(int id, double quantidade, List<ProdutoObservacaoModel> obs = null) =>
+                new ProdutoModel { id = id, idGrupo = 1, descricao = "P" + id, valorUnitario = 10, qtdComprada = quantidade, listaObservacoes = obs ?? new List<ProdutoObservacaoModel>() };
+            var removidos = new List<int>();
+            var resumo = new PaginaEnviarItens(new MesaModel { id = 2 },
+                new List<ProdutoModel> { Produto(1, 1), Produto(1, 2, semGelo), Produto(1, 2), Produto(2, 0.5) },
+                (lista, id) => removidos.Add(id));
+            var linhas = resumo.FindByName<ListView>("lvwExtrato");
+            Assert.Equal(new[] { "P1 2 0", "P1 1 1", "P2 0,25 0" },
+                linhas.ItemsSource.Cast<ProdutoModel>().Select(p => $"{p.descricao} {p.qtdComprada} {p.listaObservacoes.Count}"));
+
+            Acao(linhas, 2);
+            Assert.Equal(new[] { 2 }, removidos);
+            Assert.Equal(string.Format("VENDA R$ {0:n}", 30m), Texto(resumo, "lbTotalProduto"));
+        }
+
+        [Fact]
+        public void ProdutosIguaisComparamDadosEObservacoesEmOrdemMasNaoQuantidade()
+        {
+            var a = new ProdutoObservacaoModel { id = 1 };
+            var b = new ProdutoObservacaoModel { id = 2 };
+            var produto = new ProdutoModel { id = 1, idGrupo = 1, descricao = "P", valorUnitario = 10, qtdComprada = 1, listaObservacoes = { a, b } };
+            var outro = (ProdutoModel)produto.Clone();
+            outro.qtdComprada = 3;
+            Assert.True(produto.Igual(outro));
+            outro.listaObservacoes = new List<ProdutoObservacaoModel> { b, a };
+            Assert.False(produto.Igual(outro));
+            Assert.False(produto.IgualObservacao(new List<ProdutoObservacaoModel> { a }));
+            outro.listaObservacoes = produto.listaObservacoes;
+            outro.valorUnitario = 11;
+            Assert.False(produto.Igual(outro));
+        }
+
+        [Fact]
+        public void ObservacaoVaziaNoResumoMantemOAppRodando()
+        {
+            var pagina = AbrirMesa(2);
+            Tocar(Botao(pagina, "COCA-COLA LATA"));
+            Tocar(pagina, "btnEnviar");
+            var resumo = Topo<PaginaEnviarItens>();
+            Tocar(resumo, "btnObs");
+            Tocar(Topo<PaginaObservacaoProduto>(), "btnAdicionar");
+            Assert.Equal("OBS: ", Texto(resumo, "lbObservacao"));
+            Assert.Same(resumo, Topo());
+        }
+    }
+}

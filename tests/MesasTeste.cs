@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Sylatix.Cheff.Modelos;
+using Sylatix.Cheff.Paginas;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Testes
+{
+    /// <summary>
+    /// Jobs 5, 6, 14 and 15: the tables, opening one, transferring and the side menu.
+    /// </summary>
+    public class MesasTeste : Base
+    {
+        static List<int> Numeros(ListView lista) => lista.ItemsSource.Cast<MesaModel>().Select(m => m.id).ToList();
+
+        [Fact]
+        public void MesasListaOcupadasELivresERecarregaNoBotao()
+        {
+            var mesas = Logar();
+            Assert.Empty(Numeros(mesas.FindByName<ListView>("lvwImagem")));
+            Assert.Equal(20, Numeros(mesas.FindByName<ListView>("lvwImagem2")).Count);
+
+            ItemNaMesa(3, 1);
+            Tocar(mesas, "btnRefresh");
+            Assert.Equal(new[] { 3 }, Numeros(mesas.FindByName<ListView>("lvwImagem")));
+            Assert.DoesNotContain(3, Numeros(mesas.FindByName<ListView>("lvwImagem2")));
+        }
+
+        [Fact]
+        public void MesasEmUsoSeAtualizamSozinhasQuandoOsStatusMudam()
+        {
+            var emUso = Logar().FindByName<ListView>("lvwImagem");
+            ItemNaMesa(4, 1);
+            DateTime limite = DateTime.Now.AddSeconds(40);
+            while (!Numeros(emUso).Contains(4) && DateTime.Now < limite)
+                Assentar();
+            Assert.Equal(new[] { 4 }, Numeros(emUso));
+        }
+
+        [Fact]
+        public void EmUsoSaoSoAsComandasComItensNaoPagos()
+        {
+            ItemNaMesa(2, 1);
+            ItemNaMesa(3, 1, paga: true);
+            Executar("UPDATE comanda SET status = 'OCUPADA' WHERE id_comanda = 4");
+            Assert.Equal(new[] { 2 }, MesaModel.CarregarTodasEmUso().Select(m => m.id));
+        }
+
+        [Fact]
+        public void AbrirMesaLivreOcupaAComandaEAbreOLancamento()
+        {
+            var pagina = AbrirMesa(2);
+            Assert.Equal(" 002", pagina.Title);
+            Assert.Equal("OCUPADA", Consultar("SELECT status FROM comanda WHERE id_comanda = 2"));
+            Assert.Equal(1, Consultar("SELECT quantidade_couver FROM comanda WHERE id_comanda = 2"));
+        }
+
+        [Fact]
+        public void TransferirPelaLinhaMoveItensECouversELiberaAOrigem()
+        {
+            ItemNaMesa(3, 1);
+            ItemNaMesa(7, 2);
+            var mesas = Logar();
+            Acao(mesas.FindByName<ListView>("lvwImagem"), 0);
+            var transferir = Topo<TransferirMesaPagina>();
+            Assert.Equal("03", transferir.FindByName<Entry>("tbOrigem").Text);
+            Digitar(transferir, "tbDestino", "7");
+            Tocar(transferir, "btnSalvar");
+
+            Assert.Equal(2L, Consultar("SELECT count(*) FROM comanda_item WHERE id_comanda = 7"));
+            Assert.Equal(2, Consultar("SELECT quantidade_couver FROM comanda WHERE id_comanda = 7"));
+            Assert.Equal("LIVRE", Consultar("SELECT status FROM comanda WHERE id_comanda = 3"));
+            Assert.Equal(new[] { 7 }, Numeros(Topo<MesasPagina>().FindByName<ListView>("lvwImagem")));
+        }
+
+        [Fact]
+        public void TransferirRecusaNumeroAusenteOuInvalido()
+        {
+            ItemNaMesa(3, 1);
+            Logar();
+            var transferir = new TransferirMesaPagina { IsPlatformEnabled = true };
+            Tocar(transferir, "btnSalvar");
+            Digitar(transferir, "tbOrigem", "3");
+            Digitar(transferir, "tbDestino", "sete");
+            Tocar(transferir, "btnSalvar");
+
+            Assert.Equal(new[] { "O número informado para a mesa origem é inválido!", "O número informado para a mesa destino é inválido!" }, alertas);
+            Assert.Equal(1L, Consultar("SELECT count(*) FROM comanda_item WHERE id_comanda = 3"));
+        }
+
+        [Fact]
+        public void MenuLateralAbreTransferirEConfiguracoesQueVoltaAPrincipal()
+        {
+            Logar();
+            var principal = (PaginaPrincipal)app.MainPage.Navigation.ModalStack.Last();
+            var menu = Assert.IsType<MasterPagina>(principal.Master).FindByName<ListView>("lvwMenu");
+            Escolher<MasterPageItem>(menu, m => m.Title == "Transferir mesa");
+            Topo<TransferirMesaPagina>();
+
+            Escolher<MasterPageItem>(menu, m => m.Title == "Configurações");
+            Tocar(Topo<Configuracoes>(), "btnSalvar");
+            Assert.NotSame(principal, Assert.IsType<PaginaPrincipal>(app.MainPage.Navigation.ModalStack.Last()));
+        }
+    }
+}
