@@ -20,12 +20,13 @@ if [ ! -f $conf ]; then
 fi
 pg_ctlcluster 15 main status >/dev/null 2>&1 || pg_ctlcluster 15 main start
 
-como_postgres() { runuser -u postgres -- "$@"; }
-if [ -z "$(como_postgres psql -tAc "SELECT 1 FROM pg_roles WHERE rolname = '$usuario'")" ]; then
-    como_postgres psql -qc "CREATE ROLE $usuario LOGIN PASSWORD '$senha'"
+# SQL reads the values as psql variables (:'nome' quotes a value, :"nome" a name).
+sql() { runuser -u postgres -- psql -qtA -v usuario="$usuario" -v senha="$senha" -v banco="$banco" <<< "$1"; }
+if [ -z "$(sql "SELECT 1 FROM pg_roles WHERE rolname = :'usuario'")" ]; then
+    sql "CREATE ROLE :\"usuario\" LOGIN PASSWORD :'senha'"
 fi
-if [ -z "$(como_postgres psql -tAc "SELECT 1 FROM pg_database WHERE datname = '$banco'")" ]; then
-    como_postgres createdb -O "$usuario" "$banco"
+if [ -z "$(sql "SELECT 1 FROM pg_database WHERE datname = :'banco'")" ]; then
+    runuser -u postgres -- createdb -O "$usuario" "$banco"
     PGPASSWORD=$senha psql -h 127.0.0.1 -U "$usuario" -d "$banco" -v ON_ERROR_STOP=1 -q -f src/BaseDeDados/esquema.sql
     echo "banco $banco criado"
 fi

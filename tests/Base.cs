@@ -53,33 +53,48 @@ namespace Testes
         protected static void NovaPastaDeConfiguracao() =>
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("restaurante").FullName);
 
-        protected static void Executar(string sql)
+        /// <summary>
+        /// Opens a command through the app's Postgres helper, with the values as @p0, @p1...
+        /// </summary>
+        static void Comando(string sql, object[] valores)
         {
             Postgres.AbrirConexao();
             Postgres.ExecutarComando(sql);
+            for (int i = 0; i < valores.Length; i++)
+                Postgres.AdicionarParametro("p" + i, valores[i]);
+        }
+
+        protected static void Executar(string sql, params object[] valores)
+        {
+            Comando(sql, valores);
             Postgres.ExecutarNoBanco();
             Postgres.FecharConexao();
         }
 
-        protected static object Consultar(string sql)
+        protected static object Consultar(string sql, params object[] valores)
         {
-            Postgres.AbrirConexao();
-            Postgres.ExecutarComando(sql);
+            Comando(sql, valores);
             Postgres.ExecutarLeitura();
             object valor = Postgres.Leitor.Read() ? Postgres.Leitor[0] : null;
             Postgres.FecharConexao();
             return valor;
         }
 
+        protected static string Status(int mesa) => (string)Consultar("SELECT status FROM comanda WHERE id_comanda = @p0", mesa);
+
+        protected static object Couvers(int mesa) => Consultar("SELECT quantidade_couver FROM comanda WHERE id_comanda = @p0", mesa);
+
+        protected static long Itens(int mesa) => (long)Consultar("SELECT count(*) FROM comanda_item WHERE id_comanda = @p0", mesa);
+
         /// <summary>
         /// A tab in use with one unpaid item of the product, as a sent order leaves it.
         /// </summary>
         protected static void ItemNaMesa(int mesa, int produto, decimal quantidade = 1, bool paga = false)
         {
-            Executar($@"UPDATE comanda SET status = 'OCUPADA', quantidade_couver = 1 WHERE id_comanda = {mesa};
+            Executar(@"UPDATE comanda SET status = 'OCUPADA', quantidade_couver = 1 WHERE id_comanda = @p0;
                 INSERT INTO comanda_item (id_comanda, id_produto, descricao_produto, valor_unitario, quantidade, valor_total, data, hora, funcionario, comanda_paga)
-                SELECT {mesa}, {produto}, coalesce(max(descricao), 'AVULSO'), coalesce(max(valor_venda), 10), {quantidade}, coalesce(max(valor_venda), 10) * {quantidade}, current_date, localtime, 1, {paga}
-                FROM produto WHERE id_produto = {produto}");
+                SELECT @p0, @p1, coalesce(max(descricao), 'AVULSO'), coalesce(max(valor_venda), 10), @p2, coalesce(max(valor_venda), 10) * @p2, current_date, localtime, 1, @p3
+                FROM produto WHERE id_produto = @p1", mesa, produto, quantidade, paga);
         }
 
         protected void Assentar()

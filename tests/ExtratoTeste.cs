@@ -25,9 +25,9 @@ namespace Testes
 
             Acao(extrato, 0);
             Assert.Equal(new[] { "FILE A PARMEGIANA" }, extrato.ItemsSource.Cast<MesaItemModel>().Select(i => i.descricao));
-            Assert.Equal(1L, Consultar("SELECT count(*) FROM auditoria WHERE acao = 'EXCLUIU O ITEM ID:1 DA COMANDA: 2'"));
+            Assert.Equal(1L, Consultar("SELECT count(*) FROM auditoria WHERE acao = @p0", "EXCLUIU O ITEM ID:1 DA COMANDA: 2"));
             Acao(extrato, 0);
-            Assert.Equal("LIVRE", Consultar("SELECT status FROM comanda WHERE id_comanda = 2"));
+            Assert.Equal("LIVRE", Status(2));
             Topo<MesasPagina>();
         }
 
@@ -48,7 +48,7 @@ namespace Testes
             ConfiguracaoCheff.Carregar();
             Assert.Equal((0.1m, 0.5, 5m), (ConfiguracaoCheff.TaxaServico, ConfiguracaoCheff.PorcentagemItem, ConfiguracaoCheff.ValorCouver));
             Assert.Equal(20m, ConfiguracaoCheff.GetCouver(4));
-            Executar("UPDATE configuracao_cheff SET utiliza_couver = false");
+            Executar("UPDATE configuracao_cheff SET utiliza_couver = @p0", false);
             ConfiguracaoCheff.Carregar();
             Assert.Equal(0m, ConfiguracaoCheff.GetCouver(4));
         }
@@ -61,14 +61,14 @@ namespace Testes
             var observacao = Topo<PaginaObservacaoProduto>();
             Digitar(observacao, "tbObservacao", "sem cebola");
             Tocar(observacao, "btnAdicionar");
-            Assert.Equal("SEM CEBOLA", Consultar("SELECT obs FROM comanda WHERE id_comanda = 2"));
+            Assert.Equal("SEM CEBOLA", Consultar("SELECT obs FROM comanda WHERE id_comanda = @p0", 2));
         }
 
         [Fact]
         public void ObservacaoVaziaNoExtratoMantemOAppRodando()
         {
             ItemNaMesa(2, 1);
-            Executar("UPDATE comanda SET obs = 'SEM SAL' WHERE id_comanda = 2");
+            Executar("UPDATE comanda SET obs = @p0 WHERE id_comanda = @p1", "SEM SAL", 2);
             var pagina = AbrirOcupada(2);
             Tocar(pagina, "btnObsComanda");
             var observacao = Topo<PaginaObservacaoProduto>();
@@ -83,14 +83,14 @@ namespace Testes
         {
             ItemNaMesa(2, 1);
             Tocar(AbrirOcupada(2), "btnFechar");
-            Assert.Equal("FECHAMENTO", Consultar("SELECT status FROM comanda WHERE id_comanda = 2"));
+            Assert.Equal("FECHAMENTO", Status(2));
             Escolher<MesaModel>(Topo<MesasPagina>().FindByName<ListView>("lvwImagem"), m => m.id == 2);
             var pagina = Topo<PaginaReservaMesa>();
             Assert.Equal(new[] { "EXTRATO" }, pagina.Children.Select(c => c.Title));
 
             Acao(pagina.FindByName<ListView>("lvwExtrato"), 0);
             Assert.Equal(new[] { "Não é possível remover itens após o fechamento da comanda!" }, alertas);
-            Assert.Equal(1L, Consultar("SELECT count(*) FROM comanda_item WHERE id_comanda = 2"));
+            Assert.Equal(1L, Itens(2));
         }
     }
 }

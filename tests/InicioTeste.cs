@@ -94,8 +94,10 @@ namespace Testes
         [Fact]
         public void AutenticarRecusaSenhaVaziaGarcomInativoOuSemLogin()
         {
-            Executar(@"INSERT INTO funcionario (id_funcionario, nome, login, senha, status_funcionario, nao_faz_login) VALUES
-                (3, 'CAIO', 'CAIO', md5('1'), false, false), (4, 'DORA', 'DORA', md5('1'), true, true)");
+            const string garcom = @"INSERT INTO funcionario (id_funcionario, nome, login, senha, status_funcionario, nao_faz_login)
+                VALUES (@p0, @p1, @p1, md5('1'), @p2, @p3)";
+            Executar(garcom, 3, "CAIO", false, false);
+            Executar(garcom, 4, "DORA", true, true);
             Assert.True(new FuncionarioModel { id = 1 }.Autenticar("1234"));
             Assert.False(new FuncionarioModel { id = 1 }.Autenticar(""));
             Assert.False(new FuncionarioModel { id = 3 }.Autenticar("1"));

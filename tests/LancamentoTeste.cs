@@ -97,9 +97,9 @@ namespace Testes
             Assert.Equal(string.Format("TOTAL R$ {0:n}", 18.2m), Texto(resumo, "lbTotal"));
             Tocar(resumo, "enviar");
 
-            Assert.Equal(2m, Consultar("SELECT sum(quantidade) FROM comanda_item WHERE id_comanda = 2 AND id_produto = 1"));
-            Assert.Equal(1L, Consultar("SELECT count(*) FROM auditoria WHERE acao LIKE '%ADICIONADO ITEM NA COMANDA: 2 ID_PRODUTO:1%'"));
-            Assert.Equal("OCUPADA", Consultar("SELECT status FROM comanda WHERE id_comanda = 2"));
+            Assert.Equal(2m, Consultar("SELECT sum(quantidade) FROM comanda_item WHERE id_comanda = @p0 AND id_produto = @p1", 2, 1));
+            Assert.Equal(1L, Consultar("SELECT count(*) FROM auditoria WHERE acao LIKE @p0", "%ADICIONADO ITEM NA COMANDA: 2 ID_PRODUTO:1%"));
+            Assert.Equal("OCUPADA", Status(2));
             Topo<MesasPagina>();
         }
 
@@ -114,7 +114,7 @@ namespace Testes
         [Fact]
         public void ResumoJuntaLinhasIguaisTrocaFracaoPelaPorcentagemERemoveLinha()
         {
-            Executar("UPDATE configuracao_cheff SET porcentagem_divisao_item = 25");
+            Executar("UPDATE configuracao_cheff SET porcentagem_divisao_item = @p0", 25);
             IniciarApp();
             var semGelo = new List<ProdutoObservacaoModel> { new ProdutoObservacaoModel { id = 1, descricao = "SEM GELO" } };
             ProdutoModel Produto(int id, double quantidade, List<ProdutoObservacaoModel> obs = null) =>

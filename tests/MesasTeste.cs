@@ -44,7 +44,7 @@ namespace Testes
         {
             ItemNaMesa(2, 1);
             ItemNaMesa(3, 1, paga: true);
-            Executar("UPDATE comanda SET status = 'OCUPADA' WHERE id_comanda = 4");
+            Executar("UPDATE comanda SET status = @p0 WHERE id_comanda = @p1", "OCUPADA", 4);
             Assert.Equal(new[] { 2 }, MesaModel.CarregarTodasEmUso().Select(m => m.id));
         }
 
@@ -53,8 +53,8 @@ namespace Testes
         {
             var pagina = AbrirMesa(2);
             Assert.Equal(" 002", pagina.Title);
-            Assert.Equal("OCUPADA", Consultar("SELECT status FROM comanda WHERE id_comanda = 2"));
-            Assert.Equal(1, Consultar("SELECT quantidade_couver FROM comanda WHERE id_comanda = 2"));
+            Assert.Equal("OCUPADA", Status(2));
+            Assert.Equal(1, Couvers(2));
         }
 
         [Fact]
@@ -69,9 +69,9 @@ namespace Testes
             Digitar(transferir, "tbDestino", "7");
             Tocar(transferir, "btnSalvar");
 
-            Assert.Equal(2L, Consultar("SELECT count(*) FROM comanda_item WHERE id_comanda = 7"));
-            Assert.Equal(2, Consultar("SELECT quantidade_couver FROM comanda WHERE id_comanda = 7"));
-            Assert.Equal("LIVRE", Consultar("SELECT status FROM comanda WHERE id_comanda = 3"));
+            Assert.Equal(2L, Itens(7));
+            Assert.Equal(2, Couvers(7));
+            Assert.Equal("LIVRE", Status(3));
             Assert.Equal(new[] { 7 }, Numeros(Topo<MesasPagina>().FindByName<ListView>("lvwImagem")));
         }
 
@@ -87,7 +87,7 @@ namespace Testes
             Tocar(transferir, "btnSalvar");
 
             Assert.Equal(new[] { "O número informado para a mesa origem é inválido!", "O número informado para a mesa destino é inválido!" }, alertas);
-            Assert.Equal(1L, Consultar("SELECT count(*) FROM comanda_item WHERE id_comanda = 3"));
+            Assert.Equal(1L, Itens(3));
         }
 
         [Fact]
