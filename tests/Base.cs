@@ -84,6 +84,12 @@ namespace Testes
 
         protected static object Couvers(int mesa) => Consultar("SELECT quantidade_couver FROM comanda WHERE id_comanda = @p0", mesa);
 
+        /// <summary>
+        /// Who opened the tab and on which day, as "waiter id yyyy-mm-dd".
+        /// </summary>
+        protected static object Abertura(int mesa) =>
+            Consultar("SELECT concat_ws(' ', funcionario, id_funcionario, data) FROM comanda WHERE id_comanda = @p0", mesa);
+
         protected static long Itens(int mesa) => (long)Consultar("SELECT count(*) FROM comanda_item WHERE id_comanda = @p0", mesa);
 
         /// <summary>
@@ -173,11 +179,14 @@ namespace Testes
         }
 
         /// <summary>
-        /// Picks a free table from LIVRES and opens it, reaching its launch page.
+        /// Picks a free table from LIVRES and opens it, with the number of people if given,
+        /// reaching its launch page.
         /// </summary>
-        protected PaginaReservaMesa AbrirMesa(int numero)
+        protected PaginaReservaMesa AbrirMesa(int numero, string pessoas = null)
         {
             Escolher<MesaModel>(Logar().FindByName<ListView>("lvwImagem2"), m => m.id == numero);
+            if (pessoas != null)
+                Digitar(Topo<PaginaNumeroPessoas>(), "tbNumeroPessoas", pessoas);
             Tocar(Topo<PaginaNumeroPessoas>(), "btnAbrir");
             return Topo<PaginaReservaMesa>();
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Sylatix.Cheff.Modelos;
 using Sylatix.Cheff.Paginas;
@@ -57,11 +58,13 @@ namespace Testes
         public void ObservacaoDaComandaEGravadaEmMaiusculas()
         {
             ItemNaMesa(2, 1);
-            Tocar(AbrirOcupada(2), "btnObsComanda");
+            var pagina = AbrirOcupada(2);
+            Tocar(pagina, "btnObsComanda");
             var observacao = Topo<PaginaObservacaoProduto>();
             Digitar(observacao, "tbObservacao", "sem cebola");
             Tocar(observacao, "btnAdicionar");
             Assert.Equal("SEM CEBOLA", Consultar("SELECT obs FROM comanda WHERE id_comanda = @p0", 2));
+            Assert.Equal("OBS: SEM CEBOLA", Texto(pagina, "lbObservacao"));
         }
 
         [Fact]
@@ -82,8 +85,11 @@ namespace Testes
         public void FecharPoeEmFechamentoQueReabertoMostraSoOExtratoSemRemover()
         {
             ItemNaMesa(2, 1);
+            Executar("UPDATE comanda SET funcionario = @p0, id_funcionario = @p1, data = @p2 WHERE id_comanda = @p3", "BRUNO", 2, new DateTime(2026, 12, 1), 2);
             Tocar(AbrirOcupada(2), "btnFechar");
             Assert.Equal("FECHAMENTO", Status(2));
+            Assert.Equal("BRUNO 2 2026-12-01", Abertura(2));
+            Assert.Equal(1, Couvers(2));
             Escolher<MesaModel>(Topo<MesasPagina>().FindByName<ListView>("lvwImagem"), m => m.id == 2);
             var pagina = Topo<PaginaReservaMesa>();
             Assert.Equal(new[] { "EXTRATO" }, pagina.Children.Select(c => c.Title));

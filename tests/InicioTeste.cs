@@ -44,7 +44,10 @@ namespace Testes
 
             Digitar(configuracoes, "tbEnderecoServidor", "servidor");
             Tocar(configuracoes, "btnSalvar");
-            Assert.Equal(new[] { "O endereço IP informado é inválido" }, alertas);
+            Digitar(configuracoes, "tbEnderecoServidor", "127.0.0.1");
+            Digitar(configuracoes, "tbColuna", "300");
+            Tocar(configuracoes, "btnSalvar");
+            Assert.Equal(new[] { "O endereço IP informado é inválido", "O número de colunas informado é inválido" }, alertas);
             Assert.False(new SQLiteConexao().CarregarPrimerio().pesquisaPorCodigo);
             Topo<Configuracoes>();
         }
@@ -71,6 +74,11 @@ namespace Testes
             Tocar(Topo(), "btnEntrar");
             var garcons = Topo<SelecionarGarcom>().FindByName<ListView>("lvwGarcom");
             Assert.Equal(new[] { "ANA", "BRUNO" }, garcons.ItemsSource.Cast<FuncionarioModel>().Select(f => f.nome));
+
+            Executar("UPDATE funcionario SET nao_faz_login = @p0", true);
+            var ninguem = FuncionarioModel.CarregarTodosAsync();
+            Assert.True(ninguem.Wait(5000));
+            Assert.Empty(ninguem.Result);
         }
 
         [Fact]

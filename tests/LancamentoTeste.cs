@@ -36,9 +36,14 @@ namespace Testes
             Assert.Empty(MesaModel.listaCarrinho);
 
             Tocar(pagina, "btnDivisor");
-            Tocar(Botao(pagina, "GUARANA LATA"));
+            Button guarana = Botao(pagina, "GUARANA LATA");
+            Tocar(guarana);
             Assert.Equal(new[] { "GUARANA LATA 0,5" }, Carrinho());
             Assert.Equal(" UN ", ((ToolbarItem)pagina.FindByName("btnDivisor")).Text);
+            Tocar(pagina, "btnDivisor");
+            Tocar(guarana);
+            Assert.Equal("1", ((ProdutoItem)guarana.CommandParameter).label.Text);
+            Assert.Equal(1.0, ((ProdutoItem)guarana.CommandParameter).produto.qtdComprada);
 
             Tocar(Botao(pagina, "SUCOS"));
             Assert.Equal(new[] { "SUCO DE LARANJA" }, Produtos(pagina));
@@ -62,6 +67,24 @@ namespace Testes
 
             Assert.Equal(new[] { "SEM GELO" }, MesaModel.listaCarrinho.Single().listaObservacoes.Select(o => o.descricao));
             Assert.Same(pagina, Topo());
+
+            Button guarana = Botao(pagina, "GUARANA LATA");
+            Tocar(guarana);
+            Tocar(pagina, "btnRemover");
+            Tocar(guarana);
+            Tocar(pagina, "btnRemover");
+            Tocar(pagina, "btnObservacao");
+            observacoes = Topo<PaginaObservacaoProduto>();
+            Tocar(Botao(observacoes, "COM LIMAO"));
+            Tocar(observacoes, "btnAdicionar");
+            Assert.Equal(new[] { "SEM GELO" }, MesaModel.listaCarrinho.Single().listaObservacoes.Select(o => o.descricao));
+        }
+
+        [Fact]
+        public void SemGruposOLancamentoAbreSemProdutos()
+        {
+            Executar("UPDATE produto_grupo SET status = @p0", false);
+            Assert.Empty(Produtos(AbrirMesa(2)));
         }
 
         [Fact]
@@ -80,12 +103,40 @@ namespace Testes
             Tocar(Botao(pesquisa, "Adicionar"));
             Assert.Equal(new[] { "GUARANA LATA 1" }, Carrinho());
             Assert.Equal("Adicionado ao carrinho!", Texto(pesquisa, "lbProduto"));
+
+            Digitar(pesquisa, "tbPesquisarDescricao", "suco");
+            Escolher<string>(resultados, d => d == "SUCO DE LARANJA");
+            Digitar(pesquisa, "tbQtd", "0");
+            Tocar(Botao(pesquisa, "Adicionar"));
+            Assert.Equal("Nenhum produto encontrado!", Texto(pesquisa, "lbProduto"));
+            Digitar(pesquisa, "tbPesquisarDescricao", "coca");
+            Escolher<string>(resultados, d => d == "COCA-COLA LATA");
+            Tocar(Botao(pesquisa, "Adicionar"));
+            Assert.Equal(new[] { "GUARANA LATA 1", "COCA-COLA LATA 1" }, Carrinho());
+        }
+
+        [Fact]
+        public void ConsultaDeProdutoQueFalhaNaoAchaProduto()
+        {
+            Executar("ALTER TABLE produto RENAME TO produto_fora");
+            int id = 1, grupo = 0;
+            double valor = 0;
+            string descricao = "", impressora = "", secundaria = "";
+            bool achou = true;
+            ProdutoModel.CarregaProdutoPorId(ref id, ref valor, ref descricao, ref grupo, ref achou);
+            Assert.False(achou);
+            achou = true;
+            ProdutoModel.CarregaProdutoPorReferencia(ref id, ref valor, ref descricao, ref grupo, ref achou);
+            Assert.False(achou);
+            achou = true;
+            ProdutoModel.CarregaProdutoPorId(ref id, ref valor, ref descricao, ref grupo, ref achou, ref impressora, ref secundaria);
+            Assert.False(achou);
         }
 
         [Fact]
         public void EnviarMostraOResumoEGravaOsItensComAuditoria()
         {
-            var pagina = AbrirMesa(2);
+            var pagina = AbrirMesa(2, "2");
             Tocar(Botao(pagina, "COCA-COLA LATA"));
             Tocar(Botao(pagina, "COCA-COLA LATA"));
             Tocar(pagina, "btnEnviar");
@@ -93,13 +144,14 @@ namespace Testes
             Assert.Equal(new[] { "COCA-COLA LATA 2" }, resumo.FindByName<ListView>("lvwExtrato").ItemsSource.Cast<ProdutoModel>().Select(p => p.descricao + " " + p.qtdComprada));
             Assert.Equal(string.Format("VENDA R$ {0:n}", 12m), Texto(resumo, "lbTotalProduto"));
             Assert.Equal(string.Format("TAXA DE SERVIÇO R$ {0:n}", 1.2m), Texto(resumo, "lbTotalServico"));
-            Assert.Equal(string.Format("COUVER ARTÍSTICO R$ {0:n}", 5m), Texto(resumo, "lbValorCouver"));
-            Assert.Equal(string.Format("TOTAL R$ {0:n}", 18.2m), Texto(resumo, "lbTotal"));
+            Assert.Equal(string.Format("COUVER ARTÍSTICO R$ {0:n}", 10m), Texto(resumo, "lbValorCouver"));
+            Assert.Equal(string.Format("TOTAL R$ {0:n}", 23.2m), Texto(resumo, "lbTotal"));
             Tocar(resumo, "enviar");
 
             Assert.Equal(2m, Consultar("SELECT sum(quantidade) FROM comanda_item WHERE id_comanda = @p0 AND id_produto = @p1", 2, 1));
             Assert.Equal(1L, Consultar("SELECT count(*) FROM auditoria WHERE acao LIKE @p0", "%ADICIONADO ITEM NA COMANDA: 2 ID_PRODUTO:1%"));
             Assert.Equal("OCUPADA", Status(2));
+            Assert.Equal(2, Couvers(2));
             Topo<MesasPagina>();
         }
 

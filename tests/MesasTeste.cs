@@ -40,21 +40,23 @@ namespace Testes
         }
 
         [Fact]
-        public void EmUsoSaoSoAsComandasComItensNaoPagos()
+        public void EmUsoSaoAsComandasComItensNaoPagosOuOcupadasSemItens()
         {
             ItemNaMesa(2, 1);
             ItemNaMesa(3, 1, paga: true);
+            Executar("UPDATE comanda SET status = @p0 WHERE id_comanda = @p1", "LIVRE", 3);
             Executar("UPDATE comanda SET status = @p0 WHERE id_comanda = @p1", "OCUPADA", 4);
-            Assert.Equal(new[] { 2 }, MesaModel.CarregarTodasEmUso().Select(m => m.id));
+            Assert.Equal(new[] { 2, 4 }, MesaModel.CarregarTodasEmUso().Select(m => m.id));
         }
 
         [Fact]
         public void AbrirMesaLivreOcupaAComandaEAbreOLancamento()
         {
-            var pagina = AbrirMesa(2);
+            var pagina = AbrirMesa(2, "3");
             Assert.Equal(" 002", pagina.Title);
             Assert.Equal("OCUPADA", Status(2));
-            Assert.Equal(1, Couvers(2));
+            Assert.Equal(3, Couvers(2));
+            Assert.Equal($"ANA 1 {DateTime.Today:yyyy-MM-dd}", Abertura(2));
         }
 
         [Fact]
@@ -62,6 +64,7 @@ namespace Testes
         {
             ItemNaMesa(3, 1);
             ItemNaMesa(7, 2);
+            Executar("UPDATE comanda SET funcionario = @p0, id_funcionario = @p1, data = @p2 WHERE id_comanda = @p3", "BRUNO", 2, new DateTime(2026, 12, 1), 3);
             var mesas = Logar();
             Acao(mesas.FindByName<ListView>("lvwImagem"), 0);
             var transferir = Topo<TransferirMesaPagina>();
@@ -71,6 +74,7 @@ namespace Testes
 
             Assert.Equal(2L, Itens(7));
             Assert.Equal(2, Couvers(7));
+            Assert.Equal("BRUNO 2 2026-12-01", Abertura(7));
             Assert.Equal("LIVRE", Status(3));
             Assert.Equal(new[] { 7 }, Numeros(Topo<MesasPagina>().FindByName<ListView>("lvwImagem")));
         }

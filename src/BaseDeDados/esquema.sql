@@ -65,8 +65,7 @@ CREATE VIEW mesa AS
     FROM comanda;
 
 CREATE VIEW mesa_item AS
-    SELECT id_comanda_item AS id_mesa_item, id_comanda AS id_mesa, comanda_paga AS mesa_paga, status,
-           impresso_fechamento_pendente
+    SELECT id_comanda AS id_mesa, status, impresso_fechamento_pendente
     FROM comanda_item;
 
 CREATE TABLE produto_grupo (

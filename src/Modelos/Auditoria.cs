@@ -35,9 +35,10 @@ namespace Sylatix.Cheff.Modelos
                 // seven are bound.
                 Sylatix.Cheff.BaseDeDados.Postgres.AbrirConexao();
                 Sylatix.Cheff.BaseDeDados.Postgres.ExecutarComando(sql);
-                // A date or time string that cannot be converted throws here, and no row is
-                // written.
-                Sylatix.Cheff.BaseDeDados.Postgres.AdicionarParametro("@data", Convert.ToDateTime(data));
+                // The date is read as day/month/year, as every caller builds it, whatever the
+                // device culture; a date or time string that cannot be converted throws here, and
+                // no row is written.
+                Sylatix.Cheff.BaseDeDados.Postgres.AdicionarParametro("@data", DateTime.ParseExact(data, "d/M/yyyy", System.Globalization.CultureInfo.InvariantCulture));
                 Sylatix.Cheff.BaseDeDados.Postgres.AdicionarParametro("@hora", Convert.ToDateTime(hora));
                 Sylatix.Cheff.BaseDeDados.Postgres.AdicionarParametro("@id_funcionario", id_funcionario);
                 Sylatix.Cheff.BaseDeDados.Postgres.AdicionarParametro("@funcionario", funcionario);

@@ -71,7 +71,6 @@ namespace Sylatix.Cheff.Modelos
         {
             List<FuncionarioModel> funcionarios = new List<FuncionarioModel>();
 
-            do
             {
                 try
                 {
@@ -116,7 +115,7 @@ namespace Sylatix.Cheff.Modelos
                     Postgres.FecharConexao();
                 }
 
-            } while (funcionarios.Count == 0);
+            }
 
             return funcionarios;
         }

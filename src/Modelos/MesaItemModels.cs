@@ -2,6 +2,7 @@ using Sylatix.Cheff.BaseDeDados;
 using Sylatix.Cheff.Mensagens;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace Sylatix.Cheff.Modelos
@@ -134,6 +135,7 @@ namespace Sylatix.Cheff.Modelos
             catch (Exception ex)
             {
                 Excecoes.Mostrar(ex);
+                throw;
             }
             finally
             {
@@ -142,16 +144,16 @@ namespace Sylatix.Cheff.Modelos
 
             var cADICIONADOITEMNACOMANDA = " ADICIONADO ITEM NA COMANDA: " + idComanda + " ID_PRODUTO:" + idProduto + " PRODUTO: " + descricao + " QTD: " + quantidade + " VALOR: " + valorUnitario + " TOTAL: " + total;
 
-            // The audit entry is written after the insert's finally block. It is therefore
-            // attempted even when the insert failed and Excecoes.Mostrar was called.
+            // The audit entry is written after the insert's finally block, and only when the
+            // insert succeeded; a failed insert is shown and passed on to the caller.
             GravarAuditoria(data, hora, id_funcionario, funcionario, tela, acao+ cADICIONADOITEMNACOMANDA , computador);
 
 
         }
 
         /// <summary>
-        /// Parses data and hora with Convert.ToDateTime under the current culture, so callers must
-        /// pass strings in a format that culture accepts.
+        /// Parses data as day/month/year, as every caller builds it, and hora with
+        /// Convert.ToDateTime under the current culture.
         /// </summary>
         public void GravarAuditoria(string data, string hora, int id_funcionario, string funcionario, string tela,
                                        string acao, string computador)
@@ -164,7 +166,7 @@ namespace Sylatix.Cheff.Modelos
 
                 Postgres.AbrirConexao();
                 Postgres.ExecutarComando(sql);
-                Postgres.AdicionarParametro("@data", Convert.ToDateTime(data));
+                Postgres.AdicionarParametro("@data", DateTime.ParseExact(data, "d/M/yyyy", CultureInfo.InvariantCulture));
                 Postgres.AdicionarParametro("@hora", Convert.ToDateTime(hora));
                 Postgres.AdicionarParametro("@id_funcionario", id_funcionario);
                 Postgres.AdicionarParametro("@funcionario", funcionario);
@@ -365,12 +367,12 @@ namespace Sylatix.Cheff.Modelos
         {
             try
             {
-                string sql = @"UPDATE mesa_item SET 
-                                id_mesa   = @destino
+                string sql = @"UPDATE comanda_item SET 
+                                id_comanda   = @destino
                            WHERE 
-                                id_mesa   = @atual 
+                                id_comanda   = @atual 
                                 AND 
-                                mesa_paga = FALSE";
+                                comanda_paga = FALSE";
 
                 Postgres.AbrirConexao();
                 Postgres.ExecutarComando(sql);

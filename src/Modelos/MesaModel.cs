@@ -23,8 +23,8 @@ namespace Sylatix.Cheff.Modelos
 
         #region CRUD
         /// <summary>
-        /// Writes status and the cover count; every other field set on this instance stays in
-        /// memory and never reaches the database here.
+        /// Writes status, the cover count, the waiter and the open date and time; the other fields
+        /// set on this instance stay in memory and never reach the database here.
         /// </summary>
         void Atualizar()
         {
@@ -32,7 +32,11 @@ namespace Sylatix.Cheff.Modelos
             {
                 string Q_atualizar = @"UPDATE comanda SET 
                                 status = @status,
-                                quantidade_couver = @quantidade_couver
+                                quantidade_couver = @quantidade_couver,
+                                funcionario = @funcionario,
+                                id_funcionario = @id_funcionario,
+                                data = @data,
+                                hora = @hora
                             WHERE id_comanda = @id";
                 // Parameters are added after the command text is set, so ExecutarComando must run
                 // before AdicionarParametro or the values attach to nothing.
@@ -41,6 +45,10 @@ namespace Sylatix.Cheff.Modelos
                 Postgres.AdicionarParametro("@id", id);
                 Postgres.AdicionarParametro("@status", status);
                 Postgres.AdicionarParametro("@quantidade_couver", quantidadeCouver);
+                Postgres.AdicionarParametro("@funcionario", (object)funcionario.nome ?? DBNull.Value);
+                Postgres.AdicionarParametro("@id_funcionario", funcionario.id);
+                Postgres.AdicionarParametro("@data", data.Date);
+                Postgres.AdicionarParametro("@hora", hora);
                 Postgres.ExecutarNoBanco();
             }
             catch (Exception erro) { Excecoes.Mostrar(erro); }
@@ -133,8 +141,8 @@ namespace Sylatix.Cheff.Modelos
 
         #region Carregar
         /// <summary>
-        /// Only tabs with at least one unpaid comanda_item count as in use; a tab whose items are
-        /// all paid, or that has no items, is left out even if its status says otherwise.
+        /// Tabs with at least one unpaid comanda_item count as in use, and so do tabs that are
+        /// OCUPADA or FECHAMENTO with no such item, which the free list leaves out.
         /// </summary>
         public static ObservableCollection<MesaModel> CarregarTodasEmUso()
         {
@@ -143,8 +151,8 @@ namespace Sylatix.Cheff.Modelos
             {
                 string sql = @"SELECT c.id_comanda, c.status
                         FROM comanda AS c
-                        INNER JOIN comanda_item  AS ci  ON (ci.id_comanda = c.id_comanda)
-                        WHERE ci.comanda_paga =  False
+                        LEFT JOIN comanda_item  AS ci  ON (ci.id_comanda = c.id_comanda)
+                        WHERE ci.comanda_paga =  False OR c.status IN ('OCUPADA', 'FECHAMENTO')
                         GROUP BY c.id_comanda
                         ORDER BY c.id_comanda";
                 // The connection is closed first so an earlier reader or connection left open does
@@ -371,6 +379,9 @@ namespace Sylatix.Cheff.Modelos
         {
             try
             {
+                // The stored waiter, date and covers are read first, so Atualizar writes them back
+                // unchanged along with the new status.
+                comanda.CarregarPorId(comanda.id);
                 comanda.status = StatusMesa.Fechamento;
                 comanda.Atualizar();
                 CarregarTodasEmUso();

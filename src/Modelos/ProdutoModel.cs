@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
 using Sylatix.Cheff.BaseDeDados;
+using Sylatix.Cheff.Mensagens;
 using Sylatix.Cheff.Paginas;
 
 
@@ -18,9 +19,8 @@ namespace Sylatix.Cheff.Modelos
     {
         public List<ProdutoObservacaoModel> listaObservacoes = new List<ProdutoObservacaoModel>();
         /// <summary>
-        /// Loads the products on sale in one group, in the app's search order. Any database or
-        /// parse error is swallowed and the rows read so far are returned, so a failure looks like
-        /// a short or empty group.
+        /// Loads the products on sale in one group, in the app's search order. A database or parse
+        /// error is shown through Excecoes.Mostrar and the rows read so far are returned.
         /// </summary>
         public static ObservableCollection<ProdutoModel> CarregarPorGrupo(int idGrupoSelecionado)
         {
@@ -68,8 +68,9 @@ namespace Sylatix.Cheff.Modelos
                     });
                 }
             }
-            catch (Exception)
+            catch (Exception erro)
             {
+                Excecoes.Mostrar(erro);
             }
             finally
             {
@@ -258,8 +259,9 @@ namespace Sylatix.Cheff.Modelos
                 }
 
             }
-            catch (Exception)
+            catch (Exception erro)
             {
+                Excecoes.Mostrar(erro);
             }
             finally
             {
@@ -312,13 +314,16 @@ namespace Sylatix.Cheff.Modelos
                 else
                 {
                     // On no match only tem_produto and prod change; id, valor and id_grupo keep
-                    // the caller's values. After an exception nothing may have been set.
+                    // the caller's values. After an exception tem_produto is false as well.
                     tem_produto = false;
                     prod = "Nenhum produto encontrado!";
                 }
             }
-            catch (Exception)
+            catch (Exception erro)
             {
+                // A failed lookup reports no product, whatever the outputs held before.
+                tem_produto = false;
+                Excecoes.Mostrar(erro);
             }
             finally
             {
@@ -370,8 +375,10 @@ namespace Sylatix.Cheff.Modelos
                     prod = "Nenhum produto encontrado!";
                 }
             }
-            catch (Exception)
+            catch (Exception erro)
             {
+                tem_produto = false;
+                Excecoes.Mostrar(erro);
             }
             finally
             {
@@ -430,8 +437,10 @@ namespace Sylatix.Cheff.Modelos
                     prod = "Nenhum produto encontrado!";
                 }
             }
-            catch (Exception)
+            catch (Exception erro)
             {
+                tem_produto = false;
+                Excecoes.Mostrar(erro);
             }
             finally
             {

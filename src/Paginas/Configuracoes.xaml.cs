@@ -51,7 +51,7 @@ namespace Sylatix.Cheff.Paginas
         /// <summary>
         /// Builds the record to save from the fields; reuses the loaded id and company name so an
         /// update keeps them, or 0 and "" for a new setup. Byte.Parse throws on empty, non-numeric
-        /// or out-of-range (over 255) column text.
+        /// or out-of-range (over 255) column text, which ValidarAsync refuses first.
         /// </summary>
         private ConfiguracaoModel ToModel()
         {
@@ -95,6 +95,11 @@ namespace Sylatix.Cheff.Paginas
             if (!isIP)
             { 
                 await DisplayAlert("Aviso", "O endereço IP informado é inválido", "OK");
+                return false;
+            }
+            if (!Byte.TryParse(this.tbColuna.Text, out _))
+            {
+                await DisplayAlert("Aviso", "O número de colunas informado é inválido", "OK");
                 return false;
             }
             return true;

@@ -70,9 +70,9 @@ namespace Sylatix.Cheff.Paginas
 
         void IniciarObservacao()
         {
-            // Depends on CarregaListas having run first, because it receives the collection
-            // currently held in listaDeComandas.
-            ObservaMesa.Iniciarlizar(MudouMesa, listaDeComandas);
+            // Depends on CarregaListas having run first, because it receives the in-use collection
+            // the OCUPADAS tab shows, the list the observer compares against.
+            ObservaMesa.Iniciarlizar(MudouMesa, (ObservableCollection<MesaModel>)lvwImagem.ItemsSource);
 
             // Stops observing while the page is hidden and, on return, reloads both lists before
             // observing again.
@@ -103,7 +103,6 @@ namespace Sylatix.Cheff.Paginas
                     lvwImagem.ItemsSource = lista;
                 });
             }
-            IniciarObservacao();
         }
 
         async void lvwImagem_ItemSelected(object sender, SelectedItemChangedEventArgs e)

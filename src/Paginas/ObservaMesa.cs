@@ -1,4 +1,5 @@
 using Sylatix.Cheff.BaseDeDados;
+using Sylatix.Cheff.Mensagens;
 using Sylatix.Cheff.Modelos;
 using System;
 using System.Collections.Generic;
@@ -51,7 +52,10 @@ namespace Sylatix.Cheff.Paginas
 
         private static void Observa(object obj)
         {
-            ObservableCollection<MesaModel> lista = MesaModel.CarregarTodasEmUso();
+            ObservableCollection<MesaModel> lista;
+            // A failed load is shown and this tick is skipped, so the timer thread never ends the app.
+            try { lista = MesaModel.CarregarTodasEmUso(); }
+            catch (Exception erro) { Excecoes.Mostrar(erro); return; }
             IEnumerable<string> s1 = lista.Select(x => x.status).ToList();
             IEnumerable<string> s2 = listaMesa?.Select(x => x.status).ToList();
             // Only statuses are compared, in order: ["A","B"] against ["A","C"] raises the event,
@@ -66,7 +70,7 @@ namespace Sylatix.Cheff.Paginas
 
         static bool EhIgual(IEnumerable<string> lista1, IEnumerable<string> lista2)
         {
-            // A null list on either side counts as equal.
+            // A null list counts as equal only to another null list.
             if (lista1 != null && lista2 != null)
             {
                 if (lista1.Count() != lista2.Count())
@@ -78,7 +82,7 @@ namespace Sylatix.Cheff.Paginas
                         return false;
                 }
             }            
-            return true;
+            return (lista1 == null) == (lista2 == null);
         }
     }
 }

@@ -178,16 +178,17 @@ namespace Sylatix.Cheff.Paginas
 			{
 				Auditoria.GravarAuditoria(DateTime.Now.Date.Day + "/" + DateTime.Now.Date.Month + "/" + DateTime.Now.Date.Year, DateTime.Now.Hour + ":" + DateTime.Now.Minute + ":" + DateTime.Now.Second, SessaoModel.Usuario.id, SessaoModel.Usuario.nome, "PAGINA ENVIAR ITENS", "BTN ENVIAR CLICKED: LOG ERRO: " + ex.ToString(), "APLICATIVO");
 				await DisplayAlert("ERRO", ex.ToString(), "OK");
+				return;
 			}
 
 
 			var button = sender as Button;
 			if (button?.Text == "CONFIRMAR")
 			{
-				EnviarVendaAsync();
+				await EnviarVendaAsync();
 			}
 
-			// The page returns to the root whether or not opening the table failed.
+			// The page returns to the root once the table is open and the items are sent.
 			await Navigation.PopToRootAsync();
 		}
 

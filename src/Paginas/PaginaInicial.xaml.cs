@@ -60,11 +60,11 @@ namespace Sylatix.Cheff.Paginas
 
         private bool Ping()
         {
-            Ping ping = new Ping();
+            using Ping ping = new Ping();
             var conexao = new SQLiteConexao();
             ConfiguracaoModel configuracao = conexao.CarregarPrimerio();
             // Ping.Send is synchronous and blocks the calling thread until a reply arrives or the
-            // default timeout elapses.
+            // default timeout elapses, so ENTRAR runs it on a worker thread.
             var resposta = ping.Send(configuracao.servidor);
             return resposta.Status == IPStatus.Success;
         }
@@ -95,8 +95,9 @@ namespace Sylatix.Cheff.Paginas
         {
             try
             {
-                Task<bool> tarefa = Validar();
-                if (tarefa.IsCompletedSuccessfully)
+                // The ping runs on a worker thread; a failed or faulted ping shows one alert.
+                Task<bool> tarefa = Task.Run(Ping);
+                if (await tarefa.ContinueWith(t => t.IsCompletedSuccessfully && t.Result))
                 {
                     await Navigation.PushAsync(new SelecionarGarcom());
                     return;

@@ -36,9 +36,9 @@ namespace Sylatix.Cheff.Paginas
 
         private async void AbrirMesa()
         {
-            // The number typed in tbNumeroPessoas is not read here, so every table opens with
-            // exactly one cover charge.
-            mesa.quantidadeCouver = 1;
+            // The number typed in tbNumeroPessoas is the cover count; with no number typed the
+            // table opens with one cover charge.
+            mesa.quantidadeCouver = int.TryParse(tbNumeroPessoas.Text, out int pessoas) ? pessoas : 1;
             mesa.AbrirMesa();
             // This page is removed after the push, while its Navigation still reaches the stack, so
             // Back from the reservation page skips it and returns to the page below.

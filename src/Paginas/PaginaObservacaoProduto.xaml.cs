@@ -101,6 +101,7 @@ namespace Sylatix.Cheff.Paginas
 			{
 				MesaModel.AtualizarObservacaoComanda(comanda.id, tbObservacao.Text);
 				lbObservacao.Text = tbObservacao.Text;
+				adicionouObs(tbObservacao.Text, EventArgs.Empty);
 			}
             // The page pops in every branch, so the caller only learns the result through
             // adicionouObs.

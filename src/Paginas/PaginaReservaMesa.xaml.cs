@@ -121,6 +121,10 @@ namespace Sylatix.Cheff.Paginas
 
         void PreencherProdutos()
         {
+            // With no product groups stored there is no group to load products for.
+            if (ultimoGrupoItem == null)
+                return;
+
             this.grid = new Grid
             {
                 RowSpacing = 2,
@@ -195,10 +199,12 @@ namespace Sylatix.Cheff.Paginas
         void AdicionarObservacao(List<ProdutoObservacaoModel> lObservacao)
         {
             ultimoProdutoItem.produto.listaObservacoes = new List<ProdutoObservacaoModel>(lObservacao);
-            // The cart entry changed here is the last one. It matches ultimoProdutoItem only while
-            // no other item has been added since that product was tapped. The product keeps its
-            // own copy of the list, but the cart entry gets the passed list itself.
-            MesaModel.listaCarrinho[MesaModel.listaCarrinho.Count - 1].listaObservacoes = lObservacao;
+            // The cart entry changed here is the last one of that product; when the cart holds
+            // none, only the product takes the notes. The product keeps its own copy of the list,
+            // but the cart entry gets the passed list itself.
+            ProdutoModel entrada = MesaModel.listaCarrinho.LastOrDefault(x => x.id == ultimoProdutoItem.produto.id);
+            if (entrada != null)
+                entrada.listaObservacoes = lObservacao;
         }
 
         async void MenuItem_Clicked(object sender, EventArgs e)
@@ -424,9 +430,11 @@ namespace Sylatix.Cheff.Paginas
 
         async void BtnEnviar_Clicked(object sender, EventArgs e)
         {
-            // The cover quantity is set to 1 on every send, whatever value it had before.
-            comanda.quantidadeCouver = 1;
-            Meio_ativo = false;
+            // The cover quantity is the one stored when the table was opened, so sending keeps it.
+            comanda.quantidadeCouver = MesaModel.SelecionaQtdCouver(comanda.id);
+            // Half mode ends here as after a product tap, button text and qtd included.
+            if (Meio_ativo)
+                BtnDivisor_Clicked(sender, e);
             if (MesaModel.listaCarrinho.Count > 0)
                 await Navigation.PushAsync(new PaginaEnviarItens(comanda, MesaModel.listaCarrinho, AtualizarCarrinho));
             else

@@ -32,9 +32,9 @@ namespace Sylatix.Cheff.Paginas
         public void Adicionar( double qtd )
         {
             quantidade += qtd;
-            // This stores the step amount qtd, not the running total, so after Adicionar(2) on an
-            // item already at 3, quantidade is 5 while qtdComprada is 2.
-            produto.qtdComprada = qtd;
+            // As in Adicionar(), the product keeps the running total: after Adicionar(2) on an
+            // item already at 3, both quantidade and qtdComprada are 5.
+            produto.qtdComprada += qtd;
             if (!frame.IsVisible)
                 frame.IsVisible = true;
 
@@ -44,20 +44,20 @@ namespace Sylatix.Cheff.Paginas
         public void Remover( double qtd )
         {
             quantidade -= qtd;
-            // At zero or below, the badge is hidden and cleared and the product count reset, so
-            // removing more than is held (3 minus 5) ends at a hidden badge rather than a negative
-            // one; quantidade itself keeps the negative value.
+            // At zero or below, the badge is hidden and cleared and both counts reset, so
+            // removing more than is held (3 minus 5) ends at a hidden badge and the next add
+            // starts again from one.
             if (quantidade <= 0)
             {
+                quantidade = 0;
                 frame.IsVisible = false;
                 produto.qtdComprada = 0;
                 label.Text = "";
             }
             else
             {
-                // As in Adicionar(double), the product receives the removed amount, not the
-                // remaining quantidade.
-                produto.qtdComprada = qtd;
+                // The product keeps the remaining quantidade, as the badge shows.
+                produto.qtdComprada = quantidade;
                 if (!frame.IsVisible)
                     frame.IsVisible = true;
                 label.Text = quantidade.ToString();

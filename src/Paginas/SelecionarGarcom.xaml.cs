@@ -25,7 +25,14 @@ namespace Sylatix.Cheff.Paginas
 
         private async void CarregarFuncionarios()
         {
-            lvwGarcom.ItemsSource = await FuncionarioModel.CarregarTodosAsync();
+            try
+            {
+                lvwGarcom.ItemsSource = await FuncionarioModel.CarregarTodosAsync();
+            }
+            catch (Exception ex)
+            {
+                Console.Write(ex.ToString());
+            }
         }
 
         private async void OnItemSelected(object sender, SelectedItemChangedEventArgs args)

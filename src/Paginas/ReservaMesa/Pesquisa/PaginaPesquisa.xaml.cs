@@ -97,8 +97,9 @@ namespace Sylatix.Cheff.Paginas.ReservaMesa.Pesquisa
             // The item is added to the shared static cart, so it is still there when this page is
             // rebuilt and is what btnEnviar_Clicked sends.
             MesaModel.listaCarrinho.Add(produto);
-            // ItemsSource is reassigned to the same list inside the refresh bracket because a
-            // plain List raises no change notification.
+            // A plain List raises no change notification and assigning the same list again is
+            // ignored, so the source is cleared first to make the ListView show the new item.
+            lvwExtrato.ItemsSource = null;
             lvwExtrato.ItemsSource = MesaModel.listaCarrinho;
 
             lvwExtrato.EndRefresh();
@@ -126,8 +127,8 @@ namespace Sylatix.Cheff.Paginas.ReservaMesa.Pesquisa
             ObservableCollection<ProdutoModel> lProduto = new ObservableCollection<ProdutoModel>();
 
             // The quantity check runs before the dot-to-comma rewrite, so it parses the text
-            // exactly as typed; a quantity of zero passes this test.
-            if (id_produto > 0 && tem_produto == true && decimal.Parse(tbQtd.Text) >= 0)
+            // exactly as typed; a quantity of zero is refused.
+            if (id_produto > 0 && tem_produto == true && decimal.Parse(tbQtd.Text) > 0)
             {
                 // The quantity is rewritten with a comma before conversion so that a dot typed by
                 // the waiter is read as the decimal separator, e.g. "1.5" becomes "1,5" and parses
@@ -275,7 +276,10 @@ namespace Sylatix.Cheff.Paginas.ReservaMesa.Pesquisa
             {
                 string descricao = "";
 
-                var index = list.FindIndex(x => x != null && x == descricao);
+                var index = list?.FindIndex(x => x != null && x == descricao) ?? -1;
+                // No matching entry, as when LimparCampos clears the field, leaves the product as it is.
+                if (index < 0)
+                    return;
 
                 this.id_produto = listaProdutos[index].id;
 
