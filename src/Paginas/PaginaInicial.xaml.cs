@@ -80,17 +80,6 @@ namespace Sylatix.Cheff.Paginas
             });
         }
 
-        private async Task<bool> Validar()
-        {
-            if (!Ping())
-            {
-                await DisplayAlert("Erro", "Sem conexão...", "OK");
-                return false;
-            }
-
-            return true;
-        }
-
         private async void btnEntrar_Clicked(object sender, EventArgs e)
         {
             try
